@@ -288,8 +288,10 @@ namespace installCab.Tests
 					answered = open;
 					foreach (Control c in open.Controls)
 						offered.Add(c.Text);
-					// Clicked from a posted message, so that the box's loop wakes up to close it.
-					open.BeginInvoke(new MethodInvoker(FindButton(open, button).PerformClick));
+					// Clicked (or, lacking that button, closed) from a posted message, so that the
+					// box's loop wakes up to close it.
+					Button clicked = FindButton(open, button);
+					open.BeginInvoke(clicked != null ? new MethodInvoker(clicked.PerformClick) : new MethodInvoker(open.Close));
 					return;
 				}
 			};
