@@ -579,7 +579,7 @@ namespace installCab
 			// catch forces the install and locks the box.
 			if (txtFirebird == "server")
 			{
-				RegistryKey local = Registry.LocalMachine.OpenSubKey("Software", true);
+				RegistryKey local = Registry.LocalMachine.OpenSubKey("Software");
 				string k="";
 				try 
 				{
@@ -616,7 +616,7 @@ namespace installCab
 				this.Text = "Update " + progName;
 				label1.Text = @"Програмата е налична в:";
 
-				RegistryKey local = Registry.LocalMachine.OpenSubKey("Software", true);
+				RegistryKey local = Registry.LocalMachine.OpenSubKey("Software");
 				string k="",kk="";
 				try 
 				{
@@ -683,7 +683,7 @@ namespace installCab
 			{
 				try 
 				{
-					RegistryKey local = Registry.LocalMachine.OpenSubKey("Software", true);
+					RegistryKey local = Registry.LocalMachine.OpenSubKey("Software");
 					RegistryKey talvanor = local.OpenSubKey("talvanor");
 					RegistryKey prog = talvanor.OpenSubKey(rks);
 					object name  = prog.GetValue("path");
@@ -761,6 +761,7 @@ namespace installCab
 						{
 							MessageBox.Show("Неуспешно създаване на директорията '" + textBox1.Text + @"'." + "\n Вероятно нямате права за създаване на директория! ИНСТАЛАЦИЯТА Е ПРЕКЪСНАТА!");
 							Application.Exit();
+							return;
 						}
 						lblMess.Text = "Създаване на директорията '" + progName + @"'";
 					}
@@ -768,16 +769,17 @@ namespace installCab
 					{
 						// An existing folder is deleted recursively first, so files from an
 						// earlier install that are not in the cab do not remain.
-						Directory.Delete(textBox1.Text, true);
 						lblMess.Text = "Изтриване на директорията '" + progName;
 						try 
 						{
+							Directory.Delete(textBox1.Text, true);
 							Directory.CreateDirectory(textBox1.Text);
 						}
 						catch 
 						{
 							MessageBox.Show("Неуспешно създаване на директорията '" + textBox1.Text + @"'." + "\n Вероятно нямате права за създаване на директория! ИНСТАЛАЦИЯТА Е ПРЕКЪСНАТА!");
 							Application.Exit();
+							return;
 						}
 						lblMess.Text = "Създаване на директорията '" + progName;
 					}
@@ -793,6 +795,7 @@ namespace installCab
 				{
 					MessageBox.Show(ex.ToString());
 					Application.Exit();
+					return;
 				}
 				try 
 				{
@@ -810,6 +813,7 @@ namespace installCab
 				{
 					MessageBox.Show("Неуспешно писане в регистъра! Инсталацията е прекъсната!");
 					Application.Exit();
+					return;
 				}
 				XmlDocument xmlsj = new XmlDocument();
 				xmlsj.Load(Application.StartupPath + "\\info.xml");
@@ -910,6 +914,7 @@ namespace installCab
 				{
 					MessageBox.Show(ex.ToString());
 					Application.Exit();
+					return;
 				}
 				try 
 				{
@@ -925,6 +930,7 @@ namespace installCab
 				{
 					MessageBox.Show("Неуспешно писане в регистъра! Инсталацията е прекъсната!");
 					Application.Exit();
+					return;
 				}	
 			}
 			if (chNeed.Checked)
@@ -968,11 +974,12 @@ namespace installCab
 		
 		#region Wizard OUR!!!
 		/// <summary>
-		/// Install or update starts only when the progress page becomes the current page.
+		/// Install or update starts only when the progress page becomes the current page while its
+		/// bar is still empty, so going back to it from the finish page does not run it again.
 		/// </summary>
 		private void wizard1_AfterSwitchPages(object sender, CristiPotlog.Controls.Wizard.AfterSwitchPagesEventArgs e)
 		{
-			if (this.wizard1.Pages[e.NewIndex].Name == "prbar") 
+			if (this.wizard1.Pages[e.NewIndex].Name == "prbar" && progressBar1.Value == 0) 
 			{
 				this.actionPredi();
 			}

@@ -96,6 +96,38 @@ namespace installCab.Tests
 			Assert.Contains("Target=" + folder + @"\sklad.exe", File.ReadAllLines(Path.Combine(root, "desktop/sklad.lnk")));
 		}
 
+		[Theory]
+		[InlineData("install", false)]
+		[InlineData("install", true)]
+		[InlineData("update", false)]
+		public void AFailedStepStopsTheRest(string vidpaket, bool locked)
+		{
+			// A file where the folder should be: no folder is made and nothing is extracted there.
+			// Locked, the folder is there and its file can't be deleted, as when the program runs.
+			string folder = Fresh("failing");
+			string file = Path.Combine(folder, "file");
+			File.WriteAllText(file, "");
+			if (vidpaket == "update")
+				Register(file, "9");
+			LayInfo(vidpaket, "client", "10", "");
+			mainForm form = Show();
+			Find<TextBox>(form, "textBox1").Text = locked ? folder : file;
+			if (locked)
+				Chattr("+i", file);
+			try
+			{
+				RunToFinish(form, 1);
+			}
+			finally
+			{
+				Chattr("-i", file);
+			}
+			Assert.True(exited);
+			RegistryKey program = Registry.LocalMachine.OpenSubKey(@"Software\talvanor\Sklad");
+			Assert.Equal(vidpaket == "update" ? "9" : null, program == null ? null : program.GetValue("version"));
+			Assert.False(File.Exists(Path.Combine(root, "firebird.log")));
+		}
+
 		[Fact]
 		public void UpdateExtractsOverTheRegisteredFolder()
 		{
@@ -191,6 +223,14 @@ namespace installCab.Tests
 			return folder;
 		}
 
+		/// <summary>
+		/// Sets (+i) or clears (-i) the immutable flag, which keeps even root from deleting a file.
+		/// </summary>
+		private static void Chattr(string flag, string file)
+		{
+			System.Diagnostics.Process.Start("chattr", flag + " \"" + file + "\"").WaitForExit();
+		}
+
 		private static string[] Names(string folder)
 		{
 			return Directory.GetFileSystemEntries(folder).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal).ToArray();
@@ -228,9 +268,10 @@ namespace installCab.Tests
 
 		/// <summary>
 		/// Clicks Next up to the progress page, then pumps messages until the timer's work has
-		/// moved the wizard on to the finish page; no message box may open on the way.
+		/// moved the wizard on to the finish page; on the way only the given number of message
+		/// boxes may open, each answered OK.
 		/// </summary>
-		private void RunToFinish(mainForm form)
+		private void RunToFinish(mainForm form, int boxes = 0)
 		{
 			List<string> offered = Answer("OK");
 			Wizard wizard = Find<Wizard>(form, "wizard1");
@@ -238,13 +279,13 @@ namespace installCab.Tests
 				wizard.Next();
 			WizardPage finish = Find<WizardPage>(form, "finish");
 			DateTime deadline = DateTime.Now.AddSeconds(30);
-			while (!finish.Visible && offered.Count == 0)
+			while (!finish.Visible && offered.Count <= boxes)
 			{
 				Assert.True(DateTime.Now < deadline, "the wizard did not reach its finish page");
 				Application.DoEvents();
 				Thread.Sleep(10);
 			}
-			Assert.Empty(offered);
+			Assert.Equal(boxes, offered.Count);
 		}
 
 		private static T Find<T>(Control parent, string name) where T : Control
