@@ -17,8 +17,8 @@ namespace installCab
 		private CristiPotlog.Controls.Wizard wizard1;
 		private CristiPotlog.Controls.WizardPage finish;
 		private CristiPotlog.Controls.WizardPage prbar;
-		private CristiPotlog.Controls.WizardPage comp;
 		private CristiPotlog.Controls.WizardPage pathInstall;
+		private CristiPotlog.Controls.WizardPage comp;
 		private CristiPotlog.Controls.WizardPage eula;
 		private CristiPotlog.Controls.WizardPage welcome;
 		private System.Windows.Forms.PictureBox pictureBox1;
@@ -105,10 +105,10 @@ namespace installCab
 			this.lblMess = new System.Windows.Forms.Label();
 			this.p4 = new System.Windows.Forms.PictureBox();
 			this.progressBar1 = new System.Windows.Forms.ProgressBar();
-			this.comp = new CristiPotlog.Controls.WizardPage();
+			this.pathInstall = new CristiPotlog.Controls.WizardPage();
 			this.lblAction = new System.Windows.Forms.Label();
 			this.p3 = new System.Windows.Forms.PictureBox();
-			this.pathInstall = new CristiPotlog.Controls.WizardPage();
+			this.comp = new CristiPotlog.Controls.WizardPage();
 			this.p2 = new System.Windows.Forms.PictureBox();
 			this.eula = new CristiPotlog.Controls.WizardPage();
 			this.txtSoft = new System.Windows.Forms.Label();
@@ -136,9 +136,9 @@ namespace installCab
 			this.wizard1.SuspendLayout();
 			this.prbar.SuspendLayout();
 			((System.ComponentModel.ISupportInitialize)(this.p4)).BeginInit();
-			this.comp.SuspendLayout();
-			((System.ComponentModel.ISupportInitialize)(this.p3)).BeginInit();
 			this.pathInstall.SuspendLayout();
+			((System.ComponentModel.ISupportInitialize)(this.p3)).BeginInit();
+			this.comp.SuspendLayout();
 			((System.ComponentModel.ISupportInitialize)(this.p2)).BeginInit();
 			this.eula.SuspendLayout();
 			((System.ComponentModel.ISupportInitialize)(this.p1)).BeginInit();
@@ -153,8 +153,8 @@ namespace installCab
 			// 
 			this.wizard1.Controls.Add(this.finish);
 			this.wizard1.Controls.Add(this.prbar);
-			this.wizard1.Controls.Add(this.comp);
 			this.wizard1.Controls.Add(this.pathInstall);
+			this.wizard1.Controls.Add(this.comp);
 			this.wizard1.Controls.Add(this.eula);
 			this.wizard1.Controls.Add(this.welcome);
 			this.wizard1.ForeColor = System.Drawing.Color.Black;
@@ -163,8 +163,8 @@ namespace installCab
 			this.wizard1.Pages.AddRange(new CristiPotlog.Controls.WizardPage[] {
 																				   this.welcome,
 																				   this.eula,
-																				   this.pathInstall,
 																				   this.comp,
+																				   this.pathInstall,
 																				   this.prbar,
 																				   this.finish});
 			this.wizard1.Size = new System.Drawing.Size(471, 321);
@@ -210,18 +210,18 @@ namespace installCab
 			this.progressBar1.Size = new System.Drawing.Size(465, 23);
 			this.progressBar1.TabIndex = 0;
 			// 
-			// comp
+			// pathInstall
 			// 
-			this.comp.Controls.Add(this.label1);
-			this.comp.Controls.Add(this.button1);
-			this.comp.Controls.Add(this.textBox1);
-			this.comp.Controls.Add(this.lblAction);
-			this.comp.Controls.Add(this.p3);
-			this.comp.ForeColor = System.Drawing.Color.Black;
-			this.comp.Location = new System.Drawing.Point(0, 0);
-			this.comp.Name = "comp";
-			this.comp.Size = new System.Drawing.Size(471, 273);
-			this.comp.TabIndex = 13;
+			this.pathInstall.Controls.Add(this.label1);
+			this.pathInstall.Controls.Add(this.button1);
+			this.pathInstall.Controls.Add(this.textBox1);
+			this.pathInstall.Controls.Add(this.lblAction);
+			this.pathInstall.Controls.Add(this.p3);
+			this.pathInstall.ForeColor = System.Drawing.Color.Black;
+			this.pathInstall.Location = new System.Drawing.Point(0, 0);
+			this.pathInstall.Name = "pathInstall";
+			this.pathInstall.Size = new System.Drawing.Size(471, 273);
+			this.pathInstall.TabIndex = 13;
 			// 
 			// lblAction
 			// 
@@ -242,20 +242,20 @@ namespace installCab
 			this.p3.TabIndex = 2;
 			this.p3.TabStop = false;
 			// 
-			// pathInstall
+			// comp
 			// 
-			this.pathInstall.Controls.Add(this.lblNeedN);
-			this.pathInstall.Controls.Add(this.lblProgN);
-			this.pathInstall.Controls.Add(this.panel1);
-			this.pathInstall.Controls.Add(this.chProg);
-			this.pathInstall.Controls.Add(this.chNeed);
-			this.pathInstall.Controls.Add(this.label3);
-			this.pathInstall.Controls.Add(this.p2);
-			this.pathInstall.ForeColor = System.Drawing.Color.Black;
-			this.pathInstall.Location = new System.Drawing.Point(0, 0);
-			this.pathInstall.Name = "pathInstall";
-			this.pathInstall.Size = new System.Drawing.Size(471, 273);
-			this.pathInstall.TabIndex = 12;
+			this.comp.Controls.Add(this.lblNeedN);
+			this.comp.Controls.Add(this.lblProgN);
+			this.comp.Controls.Add(this.panel1);
+			this.comp.Controls.Add(this.chProg);
+			this.comp.Controls.Add(this.chNeed);
+			this.comp.Controls.Add(this.label3);
+			this.comp.Controls.Add(this.p2);
+			this.comp.ForeColor = System.Drawing.Color.Black;
+			this.comp.Location = new System.Drawing.Point(0, 0);
+			this.comp.Name = "comp";
+			this.comp.Size = new System.Drawing.Size(471, 273);
+			this.comp.TabIndex = 12;
 			// 
 			// p2
 			// 
@@ -505,11 +505,11 @@ namespace installCab
 			this.prbar.ResumeLayout(false);
 			this.prbar.PerformLayout();
 			((System.ComponentModel.ISupportInitialize)(this.p4)).EndInit();
-			this.comp.ResumeLayout(false);
-			this.comp.PerformLayout();
-			((System.ComponentModel.ISupportInitialize)(this.p3)).EndInit();
 			this.pathInstall.ResumeLayout(false);
 			this.pathInstall.PerformLayout();
+			((System.ComponentModel.ISupportInitialize)(this.p3)).EndInit();
+			this.comp.ResumeLayout(false);
+			this.comp.PerformLayout();
 			((System.ComponentModel.ISupportInitialize)(this.p2)).EndInit();
 			this.eula.ResumeLayout(false);
 			((System.ComponentModel.ISupportInitialize)(this.p1)).EndInit();
