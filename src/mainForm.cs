@@ -55,19 +55,15 @@ namespace installCab
 		private System.ComponentModel.IContainer components = null;
 
 		private string cabFile = "";
-		private string rKeyp = "";
+		private string regKeyName = "";
 		private string othCommand="";
 		private string vidPaket="";
 		private string progName = "";
-		private string selPath = "";
 		private string verstrong = "";
 		private string help="";
-		private string rks = "";
-		private string txtEu = "";
 		private string txtFirebird="";
 		private string txtNeedVersion = "";
-		private string txtVersion1="";
-		private string txtSoft1="";
+		private string versionName="";
 
 
 		public mainForm()
@@ -537,13 +533,11 @@ namespace installCab
 			foreach(XmlNode nd in rowList) 
 			{ 
 				txtSoft.Text = nd["softname"].InnerText; 
-				txtSoft1 = nd["softname"].InnerText;
 				progName = nd["softname"].InnerText;
 				txtVersion.Text = nd["versionname"].InnerText;
-				txtVersion1 = nd["versionname"].InnerText;
-				txtEu = nd["textsplash"].InnerText;
-				txtEula.Text = txtEu;
-				rKeyp = nd["keyreg"].InnerText;
+				versionName = nd["versionname"].InnerText;
+				txtEula.Text = nd["textsplash"].InnerText;
+				regKeyName = nd["keyreg"].InnerText;
 				othCommand = nd["commanddos"].InnerText;
 				cabFile = nd["cabfile"].InnerText;
 				vidPaket = nd["vidpaket"].InnerText;
@@ -552,7 +546,6 @@ namespace installCab
 				txtFirebird = nd["firebird"].InnerText;
 				txtNeedVersion = nd["needversion"].InnerText;
 			}
-			rks = rKeyp;
 
 			// chNeed is driven by the firebird value: empty, "client" or "server". Any other value
 			// leaves the designer defaults, which are visible, checked and labelled "serv".
@@ -621,7 +614,7 @@ namespace installCab
 				try 
 				{
 					RegistryKey talvanor = local.OpenSubKey("talvanor");
-					RegistryKey prog = talvanor.OpenSubKey(rks);
+					RegistryKey prog = talvanor.OpenSubKey(regKeyName);
 					object name  = prog.GetValue("path");
 					object vers  = prog.GetValue("version");
 					kk = vers.ToString();
@@ -685,7 +678,7 @@ namespace installCab
 				{
 					RegistryKey local = Registry.LocalMachine.OpenSubKey("Software");
 					RegistryKey talvanor = local.OpenSubKey("talvanor");
-					RegistryKey prog = talvanor.OpenSubKey(rks);
+					RegistryKey prog = talvanor.OpenSubKey(regKeyName);
 					object name  = prog.GetValue("path");
 					string k  = name.ToString();
 					local.Close();
@@ -720,7 +713,7 @@ namespace installCab
 				// This default path applies unless the folder button replaces it.
 				textBox1.Text = @"C:\Program Files\talvanor\" + progName;
 			}
-			chProg.Text = txtSoft1 + ", " + txtVersion1;
+			chProg.Text = progName + ", " + versionName;
 		}
 		private void button1_Click(object sender, System.EventArgs e)
 		{
@@ -738,8 +731,6 @@ namespace installCab
 				{
 					textBox1.Text = folderBrowserDialog1.SelectedPath + @"\talvanor\" + progName;
 				}
-				// selPath is assigned only here.
-				selPath = textBox1.Text;
 			}
 		}
 		private void actInstall() 
@@ -802,7 +793,7 @@ namespace installCab
 					lblMess.Text = "Записване на данните в регистъра";
 					RegistryKey local = Registry.LocalMachine.OpenSubKey("Software", true);
 					RegistryKey talvanor = local.CreateSubKey("talvanor");
-					RegistryKey prog = talvanor.CreateSubKey(rks);
+					RegistryKey prog = talvanor.CreateSubKey(regKeyName);
 					prog.SetValue("path", textBox1.Text);
 					prog.SetValue("version", verstrong);
 					local.Close();
@@ -920,7 +911,7 @@ namespace installCab
 				{
 					RegistryKey local = Registry.LocalMachine.OpenSubKey("Software", true);
 					RegistryKey talvanor = local.CreateSubKey("talvanor");
-					RegistryKey prog = talvanor.CreateSubKey(rks);
+					RegistryKey prog = talvanor.CreateSubKey(regKeyName);
 					prog.SetValue("version", verstrong);
 					local.Close();
 					talvanor.Close();
