@@ -573,19 +573,18 @@ namespace installCab
 			if (txtFirebird == "server")
 			{
 				RegistryKey local = Registry.LocalMachine.OpenSubKey("Software");
-				string k="";
+				string instance="";
 				try 
 				{
 					RegistryKey firebirdproject = local.OpenSubKey("Firebird Project");
 					RegistryKey firebirdserver = firebirdproject.OpenSubKey("Firebird Server");
-					RegistryKey instan = firebirdserver.OpenSubKey("Instances");
-					object j= instan.GetValue("DefaultInstance");
-					k = j.ToString();
+					RegistryKey instances = firebirdserver.OpenSubKey("Instances");
+					instance = instances.GetValue("DefaultInstance").ToString();
 					local.Close();
 					firebirdproject.Close();
 					firebirdserver.Close();
-					instan.Close();
-					if (k.Length > 0) 
+					instances.Close();
+					if (instance.Length > 0) 
 					{
 						panel1.Visible = true;
 						chNeed.Enabled = true;
@@ -610,22 +609,20 @@ namespace installCab
 				label1.Text = @"Програмата е налична в:";
 
 				RegistryKey local = Registry.LocalMachine.OpenSubKey("Software");
-				string k="",kk="";
+				string path="",version="";
 				try 
 				{
 					RegistryKey talvanor = local.OpenSubKey("talvanor");
 					RegistryKey prog = talvanor.OpenSubKey(regKeyName);
-					object name  = prog.GetValue("path");
-					object vers  = prog.GetValue("version");
-					kk = vers.ToString();
-					k = name.ToString();
+					version = prog.GetValue("version").ToString();
+					path = prog.GetValue("path").ToString();
 					local.Close();
 					talvanor.Close();
 					prog.Close();
 				} 
 				catch 
 				{
-					k = "";
+					path = "";
 					MessageBox.Show("Нямате инсталиран продукт " + progName + " и не може да приложите Update за него!\n Ако имате инсталационен пакет на " + progName + " първо инсталирайте него!");
 					Application.Exit();
 				}
@@ -634,7 +631,7 @@ namespace installCab
 					// Versions are compared as whole integers, for example installed 12 and
 					// package 12 asks to continue, while installed 13 and package 12 refuses.
 					// Non-numeric values make the empty catch skip every check.
-					Int32 ver = Convert.ToInt32(kk);
+					Int32 ver = Convert.ToInt32(version);
 					Int32 verstr = Convert.ToInt32(verstrong);
 					if (txtNeedVersion != "") 
 					{
@@ -647,7 +644,7 @@ namespace installCab
 					}
 					if (ver == verstr) 
 					{
-						DialogResult d = MessageBox.Show("В момента имате инсталирана версия " + kk + " на продуктът " + progName + "\n и се опитвате да инсталирате версия " + verstrong + ". Текущата и версия е актуална!Желаете ли да продължите?", "ВНИМАНИЕ!!!", MessageBoxButtons.YesNo);
+						DialogResult d = MessageBox.Show("В момента имате инсталирана версия " + version + " на продуктът " + progName + "\n и се опитвате да инсталирате версия " + verstrong + ". Текущата и версия е актуална!Желаете ли да продължите?", "ВНИМАНИЕ!!!", MessageBoxButtons.YesNo);
 						if (d == DialogResult.Yes) 
 						{
 						}
@@ -665,7 +662,7 @@ namespace installCab
 				catch {}
 				// Updates always go to the registered path, and the path and component choice are
 				// locked.
-				textBox1.Text = k;
+				textBox1.Text = path;
 				textBox1.Visible = true;
 				textBox1.Enabled = false;
 				button1.Enabled = false;
@@ -679,15 +676,14 @@ namespace installCab
 					RegistryKey local = Registry.LocalMachine.OpenSubKey("Software");
 					RegistryKey talvanor = local.OpenSubKey("talvanor");
 					RegistryKey prog = talvanor.OpenSubKey(regKeyName);
-					object name  = prog.GetValue("path");
-					string k  = name.ToString();
+					string path = prog.GetValue("path").ToString();
 					local.Close();
 					talvanor.Close();
 					prog.Close();
 					// A registered path means the program is already there. Its box is unchecked
 					// and locked, so only the database step can run. When nothing is registered,
 					// the program is forced on.
-					if (k.Length > 0) 
+					if (path.Length > 0) 
 					{
 						chProg.Enabled = false;
 						chProg.Checked = false;
@@ -735,14 +731,13 @@ namespace installCab
 		}
 		private void actInstall() 
 		{
-			string ss = System.Environment.GetFolderPath(System.Environment.SpecialFolder.DesktopDirectory);
+			string desktop = System.Environment.GetFolderPath(System.Environment.SpecialFolder.DesktopDirectory);
 			if (chProg.Checked) 
 			{
 				txtEula.Text = "";
 				lblMess.Text = "ИНСТАЛИРАНЕ ...";
 				
-					bool done = Directory.Exists(textBox1.Text);
-					if (!done) 
+					if (!Directory.Exists(textBox1.Text)) 
 					{
 						try 
 						{
@@ -806,30 +801,29 @@ namespace installCab
 					Application.Exit();
 					return;
 				}
-				XmlDocument xmlsj = new XmlDocument();
-				xmlsj.Load(Application.StartupPath + "\\info.xml");
-				XmlNodeList rowListj = xmlsj.SelectNodes("/program/shortcuts/shortcut");
-				foreach(XmlNode nd in rowListj) 
+				XmlDocument xmldoc = new XmlDocument();
+				xmldoc.Load(Application.StartupPath + "\\info.xml");
+				XmlNodeList shortcuts = xmldoc.SelectNodes("/program/shortcuts/shortcut");
+				foreach(XmlNode nd in shortcuts) 
 				{ 
 					string name = nd["name"].InnerText;
 					// This drops the last four characters, for example "app.exe" becomes "app".
 					// The icon is expected beside the target as "app.ico", and a name shorter than
 					// four characters throws.
 					name = name.Substring(0,name.Length - 4);
-					makeShortcut(textBox1.Text + "\\" + nd["name"].InnerText, ss + "\\" + name, textBox1.Text + "\\" + name + ".ico");
+					makeShortcut(textBox1.Text + "\\" + nd["name"].InnerText, desktop + "\\" + name, textBox1.Text + "\\" + name + ".ico");
 					lblMess.Text = "Създаване на Shortcut на " + nd["name"].InnerText;
 				}
 				// A copy of info.xml is saved into the install folder next to the program files.
-				xmlsj.Save(textBox1.Text + "\\info.xml");
+				xmldoc.Save(textBox1.Text + "\\info.xml");
 				// Start-menu shortcuts go under the all-users profile's "Start Menu\Programs".
 				DirectoryInfo di = new DirectoryInfo(Environment.GetEnvironmentVariable("ALLUSERSPROFILE"));
-				string sm = di.FullName + "\\Start Menu\\Programs";
-				bool rmp = Directory.Exists(sm + "\\TalvaNor");
-				if (!rmp) 
+				string startMenu = di.FullName + "\\Start Menu\\Programs";
+				if (!Directory.Exists(startMenu + "\\TalvaNor")) 
 				{
 					try 
 					{
-						Directory.CreateDirectory(sm + @"\TalvaNor");
+						Directory.CreateDirectory(startMenu + @"\TalvaNor");
 					}
 					catch 
 					{
@@ -838,20 +832,20 @@ namespace installCab
 				}
 				try 
 				{					
-					Directory.CreateDirectory(sm + @"\TalvaNor\" + progName);
-					foreach(XmlNode nd in rowListj) 
+					Directory.CreateDirectory(startMenu + @"\TalvaNor\" + progName);
+					foreach(XmlNode nd in shortcuts) 
 					{ 
 						string name = nd["name"].InnerText;
 						name = name.Substring(0,name.Length - 4);
-						makeShortcut(textBox1.Text+ "\\" + nd["name"].InnerText, sm + "\\TalvaNor\\" + progName + "\\" + name, textBox1.Text + "\\" + name + ".ico");
+						makeShortcut(textBox1.Text+ "\\" + nd["name"].InnerText, startMenu + "\\TalvaNor\\" + progName + "\\" + name, textBox1.Text + "\\" + name + ".ico");
 					}
 					// Passing "no" as the icon path keeps the target's own icon.
-					makeShortcut(textBox1.Text + "\\Uninstall.exe", sm+"\\TalvaNor\\"+progName+"\\Uninstall","no");
+					makeShortcut(textBox1.Text + "\\Uninstall.exe", startMenu+"\\TalvaNor\\"+progName+"\\Uninstall","no");
 					if (help == "true") 
 					{
 						try 
 						{
-							makeShortcut(textBox1.Text + "\\Help\\index.html", sm+"\\TalvaNor\\"+progName+"\\HELP","no");
+							makeShortcut(textBox1.Text + "\\Help\\index.html", startMenu+"\\TalvaNor\\"+progName+"\\HELP","no");
 						}
 						catch 
 						{					
