@@ -859,21 +859,18 @@ namespace installCab
 			}
 			if (chNeed.Checked)
 			{
-				if (chNeed.Checked) 
+				if (othCommand.Length > 0) 
 				{
-					if (othCommand.Length > 0) 
-					{
-						lblMess.Text = "Изпълнение на команда";
-						// Firebird.exe is run from the setup folder with the commanddos arguments
-						// in a hidden window. The wizard blocks until it exits.
-						ProcessStartInfo psi=new System.Diagnostics.ProcessStartInfo(Application.StartupPath+"\\"+"Firebird.exe",othCommand);
-						psi.WindowStyle = ProcessWindowStyle.Hidden;
-						Process proc = new System.Diagnostics.Process();
-						proc.StartInfo = psi;
-						proc.Start();
-						proc.WaitForExit();
-						proc.Close();
-					}
+					lblMess.Text = "Изпълнение на команда";
+					// Firebird.exe is run from the setup folder with the commanddos arguments
+					// in a hidden window. The wizard blocks until it exits.
+					ProcessStartInfo psi=new System.Diagnostics.ProcessStartInfo(Application.StartupPath+"\\Firebird.exe",othCommand);
+					psi.WindowStyle = ProcessWindowStyle.Hidden;
+					Process proc = new System.Diagnostics.Process();
+					proc.StartInfo = psi;
+					proc.Start();
+					proc.WaitForExit();
+					proc.Close();
 				}
 			}
 		}
@@ -923,7 +920,7 @@ namespace installCab
 				if (othCommand.Length > 0) 
 				{
 					lblMess.Text = "Изпълнение на команда";
-					ProcessStartInfo psi=new System.Diagnostics.ProcessStartInfo(Application.StartupPath+"\\"+"Firebird.exe",othCommand);
+					ProcessStartInfo psi=new System.Diagnostics.ProcessStartInfo(Application.StartupPath+"\\Firebird.exe",othCommand);
 					psi.WindowStyle = ProcessWindowStyle.Hidden;
 					Process proc = new System.Diagnostics.Process();
 					proc.StartInfo = psi;
