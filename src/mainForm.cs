@@ -632,7 +632,7 @@ namespace installCab
 					// package 12 asks to continue, while installed 13 and package 12 refuses.
 					// Non-numeric values make the empty catch skip every check.
 					Int32 ver = Convert.ToInt32(version);
-					Int32 verstr = Convert.ToInt32(verstrong);
+					Int32 verpackage = Convert.ToInt32(verstrong);
 					if (txtNeedVersion != "") 
 					{
 						Int32 verneed = Convert.ToInt32(txtNeedVersion);
@@ -642,7 +642,7 @@ namespace installCab
 							Application.Exit();
 						}
 					}
-					if (ver == verstr) 
+					if (ver == verpackage) 
 					{
 						DialogResult d = MessageBox.Show("В момента имате инсталирана версия " + version + " на продуктът " + progName + "\n и се опитвате да инсталирате версия " + verstrong + ". Текущата и версия е актуална!Желаете ли да продължите?", "ВНИМАНИЕ!!!", MessageBoxButtons.YesNo);
 						if (d == DialogResult.Yes) 
@@ -653,7 +653,7 @@ namespace installCab
 							Application.Exit();
 						}
 					}
-					if (ver > verstr) 
+					if (ver > verpackage) 
 					{
 						MessageBox.Show("Инсталираната версия е актуална и не може да приложите този ъпдейт!");
 						Application.Exit();
